@@ -1,0 +1,98 @@
+using System;
+using System.Runtime.InteropServices;
+using Xunit;
+
+namespace KNmLiprsBD.Tests
+{
+    public class BranchTests : IClassFixture<StandIn>
+    {
+        const string Inactivity = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        readonly StandIn standIn;
+
+        public BranchTests(StandIn standIn)
+        {
+            this.standIn = standIn;
+        }
+
+        [Fact]
+        public void ServerFault_ReachesTheCallerAsCOMExceptionWithItsText()
+        {
+            KNmLiprs client = new KNmLiprs();
+            client.Set_Appserver(standIn.Address, StandIn.Name);
+            object dataOut;
+            Assert.Equal("Generic: no user has logged in on this session", Assert.Throws<COMException>(() => client.Generic(new object[] { "x" }, out dataOut)).Message);
+            object ownerData = null;
+            Assert.Equal("AS_GetParams: the provider name is empty", Assert.Throws<COMException>(() => standIn.Client().AS_GetParams("", ref ownerData)).Message);
+        }
+
+        [Fact]
+        public void InputThatIsNotAnArray_BecomesCOMExceptionNamingTheCast()
+        {
+            Assert.StartsWith("System.InvalidCastException", Assert.Throws<COMException>(() => standIn.Client().GenerarRMT("not an array")).Message);
+        }
+
+        // Under Mono a dropped connection reaches the first call after it as a TimeoutException, at
+        // once (its net.tcp channel reads no reply), so these follow the TimeoutException branches.
+        [Theory]
+        [InlineData("AS_ApplyUpdates")]
+        [InlineData("AS_GetRecords")]
+        [InlineData("EjecutarSQL")]
+        [InlineData("Progreso")]
+        public void RetryingCalls_ReconnectAndReplayTheLogin(string call)
+        {
+            using (StandIn own = new StandIn())
+            {
+                KNmLiprs client = own.Client("luis");
+                own.Kill();
+                own.Start();
+                object[] arguments;
+                switch (call)
+                {
+                    case "AS_ApplyUpdates": arguments = new object[] { "P", "delta", 0, null, null }; break;
+                    case "AS_GetRecords": arguments = new object[] { "P", 1, null, 0, "", "x", null }; break;
+                    default: arguments = new object[] { new object[] { "q" }, null, null }; break;
+                }
+                typeof(KNmLiprs).GetMethod(call).Invoke(client, arguments);
+                Assert.True(own.Printed("ProgramLogin|luis|clave"));
+            }
+        }
+
+        [Fact]
+        public void DroppedConnection_GivesTheErrorTextOrTheInactivityMessage_AndDisposeDoesNotThrow()
+        {
+            using (StandIn own = new StandIn())
+            {
+                KNmLiprs login = own.Client(), procesar = own.Client(), generic = own.Client(), cargarDatos = own.Client(), dataRequest = own.Client(), execute = own.Client();
+                own.Kill();
+                object dataOut;
+                string error;
+                Assert.Equal(0, login.ProgramLogin(new object[] { "ana", "clave" }, out dataOut, out error));
+                Assert.NotEmpty(error);
+                Assert.Equal(0, procesar.Procesar(new object[] { "p" }, out dataOut, out error));
+                Assert.NotEmpty(error);
+                Assert.EndsWith(Inactivity, Assert.Throws<COMException>(() => generic.Generic(new object[] { "g" }, out dataOut)).Message);
+                Assert.EndsWith(Inactivity, Assert.Throws<COMException>(() => cargarDatos.CargarDatos(new object[] { "c" }, out dataOut, out error)).Message);
+                Assert.EndsWith(Inactivity, Assert.Throws<COMException>(() => dataRequest.AS_DataRequest("P", DBNull.Value)).Message);
+                object parameters = "x", ownerData = null;
+                Assert.EndsWith(Inactivity, Assert.Throws<COMException>(() => execute.AS_Execute("P", "exec", ref parameters, ref ownerData)).Message);
+                generic.Dispose();
+            }
+        }
+
+        [Fact]
+        public void RefusedReplayedLogin_RaisesCOMExceptionWithTheRefusal()
+        {
+            using (StandIn own = new StandIn())
+            {
+                object[] login = { "luis", "clave" };
+                KNmLiprs client = own.Client(login);
+                login[0] = "";
+                own.Kill();
+                own.Start();
+                int recsOut;
+                object parameters = "x", ownerData = null;
+                Assert.Equal("ProgramLogin: the user is empty", Assert.Throws<COMException>(() => client.AS_GetRecords("P", 1, out recsOut, 0, "", ref parameters, ref ownerData)).Message);
+            }
+        }
+    }
+}
