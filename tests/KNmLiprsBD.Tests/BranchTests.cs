@@ -46,14 +46,16 @@ namespace KNmLiprsBD.Tests
                 own.Kill();
                 own.Start();
                 object[] arguments;
+                string line;
                 switch (call)
                 {
-                    case "AS_ApplyUpdates": arguments = new object[] { "P", "delta", 0, null, null }; break;
-                    case "AS_GetRecords": arguments = new object[] { "P", 1, null, 0, "", "x", null }; break;
-                    default: arguments = new object[] { new object[] { "q" }, null, null }; break;
+                    case "AS_ApplyUpdates": arguments = new object[] { "P", "delta", 0, null, null }; line = "AS_ApplyUpdates|P|delta|0"; break;
+                    case "AS_GetRecords": arguments = new object[] { "P", 1, null, 0, "", "x", null }; line = "AS_GetRecords|P|1|0||x"; break;
+                    default: arguments = new object[] { new object[] { "q" }, null, null }; line = call + "|q"; break;
                 }
                 typeof(KNmLiprs).GetMethod(call).Invoke(client, arguments);
                 Assert.True(own.Printed("ProgramLogin|luis|clave"));
+                Assert.True(own.Printed(line));
             }
         }
 
