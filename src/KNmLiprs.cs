@@ -86,14 +86,10 @@ namespace KNmLiprsBD
                 else
                     return resDB;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
-                InicializaServer();
-                object resDB = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (resDB == null)
-                    return DBNull.Value;
-                else
-                    return resDB;
+                // The server may have applied the delta before the reply was lost, so it is not sent again.
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -532,14 +528,10 @@ namespace KNmLiprsBD
                 pDataOUT = LobjSalida;
                 return lRetorno;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
-                InicializaServer();
-                object[] arrObjet = (object[])pDataIN;
-                object[] LobjSalida;
-                int lRetorno = com.EjecutarSQL(arrObjet, out LobjSalida, out pStError);
-                pDataOUT = LobjSalida;
-                return lRetorno;
+                // The server may have run the statement before the reply was lost, so it is not sent again.
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using Xunit;
 
@@ -34,9 +35,7 @@ namespace KNmLiprsBD.Tests
         // Under Mono a dropped connection reaches the first call after it as a TimeoutException, at
         // once (its net.tcp channel reads no reply), so these follow the TimeoutException branches.
         [Theory]
-        [InlineData("AS_ApplyUpdates")]
         [InlineData("AS_GetRecords")]
-        [InlineData("EjecutarSQL")]
         [InlineData("Progreso")]
         public void RetryingCalls_ReconnectAndReplayTheLogin(string call)
         {
@@ -49,13 +48,34 @@ namespace KNmLiprsBD.Tests
                 string line;
                 switch (call)
                 {
-                    case "AS_ApplyUpdates": arguments = new object[] { "P", "delta", 0, null, null }; line = "AS_ApplyUpdates|P|delta|0"; break;
                     case "AS_GetRecords": arguments = new object[] { "P", 1, null, 0, "", "x", null }; line = "AS_GetRecords|P|1|0||x"; break;
                     default: arguments = new object[] { new object[] { "q" }, null, null }; line = call + "|q"; break;
                 }
                 typeof(KNmLiprs).GetMethod(call).Invoke(client, arguments);
                 Assert.True(own.Printed("ProgramLogin|luis|clave"));
                 Assert.True(own.Printed(line));
+            }
+        }
+
+        // A reply lost after the server acted reaches the client as a TimeoutException; the delta or
+        // statement is not sent again, as the server may already have applied it.
+        [Theory]
+        [InlineData("AS_ApplyUpdates")]
+        [InlineData("EjecutarSQL")]
+        public void WritingCalls_WhoseReplyIsLost_AreNotSentAgain(string call)
+        {
+            using (StandIn own = new StandIn())
+            using (Relay relay = new Relay(own))
+            {
+                KNmLiprs client = new KNmLiprs();
+                client.Set_Appserver(relay.Address, StandIn.Name);
+                object dataOut;
+                string error;
+                client.ProgramLogin(new object[] { "luis", "clave" }, out dataOut, out error);
+                relay.LoseNextReply = true;
+                object[] arguments = call == "AS_ApplyUpdates" ? new object[] { "P", "delta", 0, null, null } : new object[] { new object[] { "q" }, null, null };
+                TargetInvocationException thrown = Assert.Throws<TargetInvocationException>(() => typeof(KNmLiprs).GetMethod(call).Invoke(client, arguments));
+                Assert.EndsWith(Inactivity, Assert.IsType<COMException>(thrown.InnerException).Message);
             }
         }
 

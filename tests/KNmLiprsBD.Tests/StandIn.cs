@@ -84,4 +84,61 @@ namespace KNmLiprsBD.Tests
                 Kill();
         }
     }
+
+    /// <summary>
+    /// Relays connections to a stand-in. Once LoseNextReply is set, the next reply the stand-in sends
+    /// closes its connection in place of reaching the client, as a reply lost after the server acted.
+    /// </summary>
+    public sealed class Relay : IDisposable
+    {
+        public readonly string Address;
+        public volatile bool LoseNextReply;
+        readonly TcpListener listener;
+
+        /// <summary>Listens on 127.0.0.2 at the stand-in's port, as Mono's service takes only messages to its own port.</summary>
+        public Relay(StandIn standIn)
+        {
+            Uri target = new Uri(standIn.Address);
+            listener = new TcpListener(IPAddress.Parse("127.0.0.2"), target.Port);
+            listener.Start();
+            Address = standIn.Address.Replace("127.0.0.1", "127.0.0.2");
+            Run(() =>
+            {
+                while (true)
+                {
+                    TcpClient client = listener.AcceptTcpClient(), server = new TcpClient(target.Host, target.Port);
+                    Run(() => Pump(client, server, false));
+                    Run(() => Pump(server, client, true));
+                }
+            });
+        }
+
+        static void Run(Action action)
+        {
+            new Thread(() => { try { action(); } catch (Exception) { } }) { IsBackground = true }.Start();
+        }
+
+        void Pump(TcpClient from, TcpClient to, bool replies)
+        {
+            byte[] buffer = new byte[65536];
+            int read;
+            try
+            {
+                while ((read = from.GetStream().Read(buffer, 0, buffer.Length)) > 0 && !(replies && LoseNextReply))
+                    to.GetStream().Write(buffer, 0, read);
+            }
+            finally
+            {
+                if (replies)
+                    LoseNextReply = false;
+                from.Close();
+                to.Close();
+            }
+        }
+
+        public void Dispose()
+        {
+            listener.Stop();
+        }
+    }
 }
