@@ -67,11 +67,7 @@ namespace KNmLiprsBD.Tests
             using (StandIn own = new StandIn())
             using (Relay relay = new Relay(own))
             {
-                KNmLiprs client = new KNmLiprs();
-                client.Set_Appserver(relay.Address, StandIn.Name);
-                object dataOut;
-                string error;
-                client.ProgramLogin(new object[] { "luis", "clave" }, out dataOut, out error);
+                KNmLiprs client = own.Client(new object[] { "luis", "clave" }, relay.Address);
                 relay.LoseNextReply = true;
                 object[] arguments = call == "AS_ApplyUpdates" ? new object[] { "P", "delta", 0, null, null } : new object[] { new object[] { "q" }, null, null };
                 TargetInvocationException thrown = Assert.Throws<TargetInvocationException>(() => typeof(KNmLiprs).GetMethod(call).Invoke(client, arguments));

@@ -62,11 +62,12 @@ namespace KNmLiprsBD.Tests
             return false;
         }
 
-        /// <summary>A KNmLiprs set up as the example host does, logged in with the given array.</summary>
-        public KNmLiprs Client(object[] login)
+        /// <summary>A KNmLiprs set up as the example host does, logged in with the given array, at this
+        /// stand-in's address or another that reaches it.</summary>
+        public KNmLiprs Client(object[] login, string address = null)
         {
             KNmLiprs client = new KNmLiprs();
-            client.Set_Appserver(Address, Name);
+            client.Set_Appserver(address ?? Address, Name);
             object dataOut;
             string error;
             client.ProgramLogin(login, out dataOut, out error);
