@@ -5,12 +5,12 @@ using Xunit;
 
 namespace KNmLiprsBD.Tests
 {
-    public class BranchTests : IClassFixture<StandIn>
+    public class ErrorTests : IClassFixture<StandIn>
     {
         const string Inactivity = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         readonly StandIn standIn;
 
-        public BranchTests(StandIn standIn)
+        public ErrorTests(StandIn standIn)
         {
             this.standIn = standIn;
         }

@@ -5,11 +5,11 @@ using Xunit;
 
 namespace KNmLiprsBD.Tests
 {
-    public class JobTests : IClassFixture<StandIn>
+    public class CallTests : IClassFixture<StandIn>
     {
         readonly StandIn standIn;
 
-        public JobTests(StandIn standIn)
+        public CallTests(StandIn standIn)
         {
             this.standIn = standIn;
         }
