@@ -15,7 +15,7 @@ namespace KNmLiprsBD
         /// Must be called before any other member, since it creates the channel the others use, and
         /// it stores the values needed to reconnect later.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string baseAddress, string serviceName);
 
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
 

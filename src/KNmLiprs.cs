@@ -22,8 +22,8 @@ namespace KNmLiprsBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_baseAddress;
+        string g_serviceName;
 
         public KNmLiprs() : base()
         {
@@ -36,16 +36,16 @@ namespace KNmLiprsBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_baseAddress, g_serviceName);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string baseAddress, string serviceName)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new ServiceWrapper<IAppServerService>(valueA, valueB).Channel;
+            g_baseAddress = baseAddress;
+            g_serviceName = serviceName;
+            com = new ServiceWrapper<IAppServerService>(baseAddress, serviceName).Channel;
         }
 
         /// <summary>
