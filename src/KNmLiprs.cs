@@ -12,7 +12,7 @@ namespace KNmLiprsBD
     [ProgId("KNmLiprsBD.KNmLiprs")]
     public class KNmLiprs : IKNmLiprs, Midas.IAppServer, IDisposable
     {
-        private IAppServerService com = null;
+        private IAppServerService channel = null;
         /// <summary>
         /// Message shown to the COM caller when the service cannot be reached or times out and the
         /// call is not retried.
@@ -45,7 +45,7 @@ namespace KNmLiprsBD
         {
             g_baseAddress = baseAddress;
             g_serviceName = serviceName;
-            com = new ServiceWrapper<IAppServerService>(baseAddress, serviceName).Channel;
+            channel = new ServiceWrapper<IAppServerService>(baseAddress, serviceName).Channel;
         }
 
         /// <summary>
@@ -62,7 +62,7 @@ namespace KNmLiprsBD
         {
             try
             {
-                object resDB = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object resDB = channel.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 // A null result is turned into DBNull so the COM caller gets an empty variant it
                 // can test, not a missing value.
                 if (resDB == null)
@@ -80,7 +80,7 @@ namespace KNmLiprsBD
                 // last ProgramLogin call, then the update is sent once more; a second failure is
                 // not caught and reaches the caller as the raw exception.
                 InicializaServer();
-                object resDB = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object resDB = channel.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (resDB == null)
                     return DBNull.Value;
                 else
@@ -120,7 +120,7 @@ namespace KNmLiprsBD
 
             try
             {
-                object resDB = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objParam, ref OwnerData);
+                object resDB = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objParam, ref OwnerData);
                 // Params is cleared on return, so callers never get back the array that was sent.
                 Params = "";
                 return resDB;
@@ -132,14 +132,14 @@ namespace KNmLiprsBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object resDB = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objParam, ref OwnerData);
+                object resDB = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objParam, ref OwnerData);
                 Params = "";
                 return resDB;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object resDB = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objParam, ref OwnerData);
+                object resDB = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objParam, ref OwnerData);
                 Params = "";
                 return resDB;
             }
@@ -164,7 +164,7 @@ namespace KNmLiprsBD
             }
             try
             {
-                return com.AS_DataRequest(ProviderName, objParam);
+                return channel.AS_DataRequest(ProviderName, objParam);
             }
             catch (FaultException ex)
             {
@@ -173,7 +173,7 @@ namespace KNmLiprsBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_DataRequest(ProviderName, objParam);
+                return channel.AS_DataRequest(ProviderName, objParam);
             }
             catch (TimeoutException ex)
             {
@@ -189,7 +189,7 @@ namespace KNmLiprsBD
         {
             try
             {
-                return com.AS_GetProviderNames();
+                return channel.AS_GetProviderNames();
             }
             catch (FaultException ex)
             {
@@ -198,7 +198,7 @@ namespace KNmLiprsBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_GetProviderNames();
+                return channel.AS_GetProviderNames();
             }
             catch (TimeoutException ex)
             {
@@ -214,7 +214,7 @@ namespace KNmLiprsBD
         {
             try
             {
-                return com.AS_GetParams(ProviderName, ref OwnerData);
+                return channel.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (FaultException ex)
             {
@@ -223,7 +223,7 @@ namespace KNmLiprsBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_GetParams(ProviderName, ref OwnerData);
+                return channel.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (TimeoutException ex)
             {
@@ -239,7 +239,7 @@ namespace KNmLiprsBD
         {
             try
             {
-                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return channel.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (FaultException ex)
             {
@@ -248,7 +248,7 @@ namespace KNmLiprsBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return channel.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (TimeoutException ex)
             {
@@ -264,7 +264,7 @@ namespace KNmLiprsBD
         {
             try
             {
-                com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
+                channel.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
             }
             catch (FaultException ex)
             {
@@ -297,7 +297,7 @@ namespace KNmLiprsBD
                 g_data_in = p_data_in;
                 object[] arrObjet = (object[])p_data_in;
                 object[] LobjSalida;
-                int lRetorno = com.ProgramLogin(arrObjet, out LobjSalida, out p_txtError);
+                int lRetorno = channel.ProgramLogin(arrObjet, out LobjSalida, out p_txtError);
                 p_data_out = LobjSalida;
                 return lRetorno;
             }
@@ -343,7 +343,7 @@ namespace KNmLiprsBD
 
             try
             {
-                int lRetorno = com.Generic(LobjParametros, out LobjSalidas);
+                int lRetorno = channel.Generic(LobjParametros, out LobjSalidas);
                 pDataOUT = LobjSalidas;
                 return lRetorno;
             }
@@ -369,7 +369,7 @@ namespace KNmLiprsBD
         {
             try
             {
-                return com.BuscarFechaServidor();
+                return channel.BuscarFechaServidor();
             }
             catch (FaultException ex)
             {
@@ -397,7 +397,7 @@ namespace KNmLiprsBD
         {
             try
             {
-                com.ActualizarSalidas(pStCodProg);
+                channel.ActualizarSalidas(pStCodProg);
             }
             catch (FaultException ex)
             {
@@ -426,7 +426,7 @@ namespace KNmLiprsBD
             {
                 object[] arrObjet = (object[])pArrPrograma;
                 object[] LobjSalida;
-                com.BuscarPathProgramaArreglo(arrObjet, pStParams, pStTipUsua, pStCodUsua, out LobjSalida);
+                channel.BuscarPathProgramaArreglo(arrObjet, pStParams, pStTipUsua, pStCodUsua, out LobjSalida);
                 pDataOUT = LobjSalida;
             }
             catch (FaultException ex)
@@ -455,7 +455,7 @@ namespace KNmLiprsBD
             try
             {
                 object[] LobjParametros = (object[])pDataIN;
-                int LintRes = com.GenerarRMT(LobjParametros);
+                int LintRes = channel.GenerarRMT(LobjParametros);
                 return LintRes;
             }
             catch (FaultException ex)
@@ -484,7 +484,7 @@ namespace KNmLiprsBD
             try
             {
                 object[] LobjParametros = (object[])pDataIN;
-                com.AsignaEmpresa(LobjParametros);
+                channel.AsignaEmpresa(LobjParametros);
             }
             catch (FaultException ex)
             {
@@ -511,7 +511,7 @@ namespace KNmLiprsBD
             {
                 object[] arrObjet = (object[])pDataIN;
                 object[] LobjSalida;
-                int lRetorno = com.EjecutarSQL(arrObjet, out LobjSalida, out pStError);
+                int lRetorno = channel.EjecutarSQL(arrObjet, out LobjSalida, out pStError);
                 pDataOUT = LobjSalida;
                 return lRetorno;
             }
@@ -524,7 +524,7 @@ namespace KNmLiprsBD
                 InicializaServer();
                 object[] arrObjet = (object[])pDataIN;
                 object[] LobjSalida;
-                int lRetorno = com.EjecutarSQL(arrObjet, out LobjSalida, out pStError);
+                int lRetorno = channel.EjecutarSQL(arrObjet, out LobjSalida, out pStError);
                 pDataOUT = LobjSalida;
                 return lRetorno;
             }
@@ -545,7 +545,7 @@ namespace KNmLiprsBD
             {
                 object[] arrObjet = (object[])pDataIn;
                 object[] LobjSalida;
-                int liResultado = com.Procesar(arrObjet, out LobjSalida, out pStError);
+                int liResultado = channel.Procesar(arrObjet, out LobjSalida, out pStError);
                 pDataOut = LobjSalida;
                 return liResultado;
             }
@@ -577,7 +577,7 @@ namespace KNmLiprsBD
             {
                 object[] arrObjet = (object[])pDataIn;
                 object[] LobjSalida;
-                int liResultado = com.Progreso(arrObjet, out LobjSalida, out pStError);
+                int liResultado = channel.Progreso(arrObjet, out LobjSalida, out pStError);
                 pDataOut = LobjSalida;
                 return liResultado;
             }
@@ -590,7 +590,7 @@ namespace KNmLiprsBD
                 InicializaServer();
                 object[] arrObjet = (object[])pDataIn;
                 object[] LobjSalida;
-                int liResultado = com.Progreso(arrObjet, out LobjSalida, out pStError);
+                int liResultado = channel.Progreso(arrObjet, out LobjSalida, out pStError);
                 pDataOut = LobjSalida;
                 return liResultado;
             }
@@ -599,7 +599,7 @@ namespace KNmLiprsBD
                 InicializaServer();
                 object[] arrObjet = (object[])pDataIn;
                 object[] LobjSalida;
-                int liResultado = com.Progreso(arrObjet, out LobjSalida, out pStError);
+                int liResultado = channel.Progreso(arrObjet, out LobjSalida, out pStError);
                 pDataOut = LobjSalida;
                 return liResultado;
             }
@@ -615,7 +615,7 @@ namespace KNmLiprsBD
             {
                 object[] arrObjet = (object[])pDataIn;
                 object[] LobjSalida;
-                int liResultado = com.CargarDatos(arrObjet, out LobjSalida, out pStError);
+                int liResultado = channel.CargarDatos(arrObjet, out LobjSalida, out pStError);
                 pDataOut = LobjSalida;
                 return liResultado;
             }
@@ -643,7 +643,7 @@ namespace KNmLiprsBD
             {
                 object[] arrObjet = (object[])pDataIn;
                 object[] LobjSalida;
-                int liResultado = com.AsignarLotes(arrObjet, out LobjSalida, out pStError);
+                int liResultado = channel.AsignarLotes(arrObjet, out LobjSalida, out pStError);
                 pDataOut = LobjSalida;
                 return liResultado;
             }
@@ -671,13 +671,13 @@ namespace KNmLiprsBD
 
         public void Dispose()
         {
-            if (com != null)
+            if (channel != null)
             {
                 // A faulted channel throws on Close, so it is aborted instead.
-                if (((IClientChannel)com).State == CommunicationState.Faulted)
-                    ((IClientChannel)com).Abort();
+                if (((IClientChannel)channel).State == CommunicationState.Faulted)
+                    ((IClientChannel)channel).Abort();
                 else
-                    ((IClientChannel)com).Close();
+                    ((IClientChannel)channel).Close();
             }
         }
 
