@@ -12,7 +12,7 @@ namespace KNmLiprsBD
     [ProgId("KNmLiprsBD.KNmLiprs")]
     public class KNmLiprs : IKNmLiprs, Midas.IAppServer, IDisposable
     {
-        private IAppServerService channel = null;
+        private IAppServerService channel;
         /// <summary>
         /// Message shown to the COM caller when the service cannot be reached or times out and the
         /// call is not retried.
@@ -25,7 +25,7 @@ namespace KNmLiprsBD
         string g_baseAddress;
         string g_serviceName;
 
-        public KNmLiprs() : base()
+        public KNmLiprs()
         {
         }
 
@@ -110,7 +110,7 @@ namespace KNmLiprsBD
 
             // A single value or an empty string is wrapped in a one-element array because the
             // service contract takes object[] for Params.
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
                 objParam = (object[])Params;
             else
             {
@@ -323,9 +323,9 @@ namespace KNmLiprsBD
             }
         }
 
-        // <summary>
-        // Funcion mediante la cual se puede ejecutar una funcion que no existe
-        // </summary>
+        /// <summary>
+        /// Funcion mediante la cual se puede ejecutar una funcion que no existe
+        /// </summary>
         public int Generic(object pDataIN, out object pDataOUT)
         {
             object[] LobjParametros;
@@ -455,8 +455,7 @@ namespace KNmLiprsBD
             try
             {
                 object[] LobjParametros = (object[])pDataIN;
-                int LintRes = channel.GenerarRMT(LobjParametros);
-                return LintRes;
+                return channel.GenerarRMT(LobjParametros);
             }
             catch (FaultException ex)
             {
